@@ -1,0 +1,5 @@
+namespace Assets._Scripts.Data {
+    public class DesktopUserDataController : UserDataController {
+        public DesktopUserDataController(GeneralController controllers) : base(controllers) { }
+    }
+}

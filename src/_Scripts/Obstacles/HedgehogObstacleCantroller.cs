@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Assets._Scripts.Obstacles
+{
+    public class HedgehogObstacleCantroller : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,85 @@
+using Assets._Scripts.Popup;
+using UnityEngine;
+
+namespace Assets._Scripts.Tester
+{
+	public class TestPopupController : MonoBehaviour
+	{
+		private PopupController _popupController;
+
+		private int _testPopupNumber;
+
+		private void Awake()
+		{
+			_popupController = FindObjectOfType<PopupController>();
+		}
+		
+		public void Show()
+		{
+			switch (_testPopupNumber)
+			{
+				case 0:
+				{
+					_popupController.ShowPopupCrossPromo(); 
+					break;
+				}
+				case 1:
+				{
+					_popupController.ShowPopupRevive(33);
+					break;
+				}
+				case 2:
+				{
+					_popupController.ShowPopupLevelFailed(33, 33);
+					break;
+				}
+				case 3:
+				{
+					_popupController.ShowPopupLevelWin(33);
+					break;
+				}
+				case 4:
+				{
+					_popupController.ShowPopupRemoveAds();
+					break;
+				}
+				case 5:
+				{
+					_popupController.ShowPopupTutorialEnd();
+					break;
+				}
+				case 6:
+				{
+					_popupController.ShowPopupTutorialHedgehogJump();
+					break;
+				}
+				case 7:
+				{
+					_popupController.ShowPopupRate();
+					break;
+				}
+				case 8:
+				{
+					_popupController.ShowPopupSettings();
+					break;
+				}
+				case 9:
+				{
+					_popupController.ShowPopupPurchaseCoins();
+					break;
+				}
+				default:
+				{
+					_popupController.ShowPopupRate();
+					_testPopupNumber = 0;
+					break;
+				}
+			}
+
+			if (++_testPopupNumber > 9)
+			{
+				_testPopupNumber = 0;
+			}
+		}
+	}
+}

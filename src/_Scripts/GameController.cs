@@ -570,6 +570,7 @@ namespace Assets._Scripts
 
         private void LevelResolve()
         {
+            _isThankYouScreenCanBeShown = _userData.IsLastPack() && _userData.IsLastLevel();
             _userData.SetLevelPassedDistancePercent(_userData.GetLastPlayedLevelId(), 100, _levelController.LevelSize);
             _playerController.LevelResolved();
             if (LevelWinAction != null)
@@ -678,7 +679,7 @@ namespace Assets._Scripts
             }
         }
 
-        private void PauseGame()
+        public void PauseGame()
         {
             if (_isGamePlaying)
             {

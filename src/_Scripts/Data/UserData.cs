@@ -2,7 +2,6 @@ namespace Assets._Scripts.Data
 {
 	using Pack;
 	using UnityEngine;
-	using Pack.Level;
 
 	public class UserData : MonoBehaviour
 	{

@@ -33,7 +33,7 @@ namespace Example
         public const int LevelCount = 4;
         /// <summary>Level units from LevelStart to LevelEnd; the actors run 8 units a second.</summary>
         public const float LevelLength = 40;
-        /// <summary>Where a level's hedgehog stands; jump about a second after the start to clear it.</summary>
+        /// <summary>Where a level's hedgehog stands; jump 1 to 1.2 seconds after the start to clear it.</summary>
         public const float HedgehogX = 12;
 
         private const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -184,9 +184,9 @@ namespace Example
             GameObject controllerObject = Obj("GameController");
             GameController game = controllerObject.AddComponent<GameController>();
             GameObject player = Obj("Player");
-            ActorController actor1 = Actor("Actor1", player, -1);
-            ActorController actor2 = Actor("Actor2", player, 1);
-            PlayerController playerController = Add<PlayerController>(player, ("_actor1", actor1), ("_actor2", actor2));
+            ActorController actor1 = Actor("Actor1", player, -0.6f);
+            ActorController actor2 = Actor("Actor2", player, 0.6f);
+            PlayerController playerController = Add<PlayerController>(player, ("_actor1", actor1), ("_actor2", actor2), ("_jumpDuration", 1f));
             LevelController level = Add<LevelController>(Obj("LevelController"),
                 ("_bestDistancePoint", Host.MakePrefab(Sprite(Obj("BestDistance"), 0, -1))));
             Add<LevelBackgroundController>(Obj("Background"));
@@ -205,7 +205,7 @@ namespace Example
         {
             GameObject actor = Obj(tag, player, x, -3, tag);
             Add<Rigidbody2D>(actor);
-            Add<BoxCollider2D>(actor, ("<size>k__BackingField", new Vector2(1, 2)));
+            Add<BoxCollider2D>(actor, ("<size>k__BackingField", new Vector2(0.8f, 2)));
             GameObject body = Sprite(Obj("Body", actor), 0, 0);
             ActorController controller = Add<ActorController>(actor, ("_actorTransform", body.transform), ("_actorRenderer", body.GetComponent<SpriteRenderer>()));
             GameObject defaultState = Obj("DefaultState", body);
@@ -249,11 +249,11 @@ namespace Example
                     ("_ease", Ease.Linear), ("_alpha", 0.2f), ("_duration", 0.5f));
                 if (!isSwitch)
                 {
-                    Obstacle<HedgehogObstacleCantroller>(obstacles, "Hedgehog", 12.5f, -3, "Obstacle");
+                    Obstacle<HedgehogObstacleCantroller>(obstacles, "Hedgehog", 11.8f, -3.5f, "Obstacle");
                 }
                 return;
             }
-            Obstacle<HedgehogObstacleCantroller>(obstacles, "Hedgehog", HedgehogX, -3, "Obstacle");
+            Obstacle<HedgehogObstacleCantroller>(obstacles, "Hedgehog", HedgehogX, -3.5f, "Obstacle");
             Add<FireObstacleController>(Obstacle<LevelItemsActivityController>(obstacles, "Fire", 16, 3, "Obstacle"));
             Add<StateProperties>(Trigger(Obj("Switcher", root, 20, 0, "Switcher")), ("_playerState", Mode.Juggler));
             Obstacle<JugglerObstacleController>(obstacles, "Juggler", 24, -3, "Untagged");

@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
@@ -105,6 +104,13 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             EventSystems.EventSystem.current = null;
             Resetting?.Invoke();
+            // The plugins' static callbacks still hold the scripts of the last run: a new run subscribes afresh.
+            foreach (FieldInfo f in typeof(Host).Assembly.GetTypes()
+                .Where(t => !t.ContainsGenericParameters && (t.Namespace == null || !t.Namespace.StartsWith("UnityEngine") && !t.Namespace.StartsWith("DG")))
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public)).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+            {
+                f.SetValue(null, null);
+            }
         }
 
         public static void Frames(int count, float deltaTime = 1f / 60)
@@ -325,7 +331,11 @@ namespace UnityEngine
                 component.gameObject.Components.Remove(component);
                 return;
             }
-            GameObject go = (GameObject)obj;
+            if (!(obj is GameObject go))
+            {
+                obj.Destroyed = true;
+                return;
+            }
             foreach (Transform child in go.transform)
             {
                 DestroyNow(child.gameObject);
@@ -622,11 +632,6 @@ namespace UnityEngine
         {
             Errors.Add(e);
             Console.Error.WriteLine(e);
-        }
-
-        internal static void Rethrow(Exception e)
-        {
-            ExceptionDispatchInfo.Capture(e).Throw();
         }
     }
 }

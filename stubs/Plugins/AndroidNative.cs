@@ -1,5 +1,5 @@
 // Stand-in for the Android native plugin's billing and dialogs: prints what it is asked; billing answers unpaid (nothing owned,
-// a purchase comes back failed, restore finds nothing) unless a test sets AndroidInAppPurchaseManager.PurchasesSucceed.
+// a purchase comes back failed, restore finds nothing).
 using System;
 using System.Collections.Generic;
 
@@ -54,8 +54,6 @@ public class AndroidInAppPurchaseManager
     public static Action<BillingResult> ActionRetrieveProducsFinished;
     public static Action<BillingResult> ActionProductPurchased;
     public static Action<BillingResult> ActionProductConsumed;
-    // Tests only: purchases succeed (and are owned until consumed).
-    public static bool PurchasesSucceed;
     public static readonly AndroidInAppPurchaseManager Client = new AndroidInAppPurchaseManager();
 
     public AndroidInventory Inventory = new AndroidInventory();
@@ -78,17 +76,8 @@ public class AndroidInAppPurchaseManager
     public void Purchase(string sku)
     {
         GooglePurchaseTemplate purchase = new GooglePurchaseTemplate { SKU = sku, OriginalJson = "{\"productId\":\"" + sku + "\"}", Signature = string.Empty };
-        if (PurchasesSucceed)
-        {
-            Console.WriteLine("[AndroidBilling] purchase " + sku + ": paid");
-            Inventory.Purchases.Add(purchase);
-            Raise(ActionProductPurchased, true, 0, "Purchase successful", purchase);
-        }
-        else
-        {
-            Console.WriteLine("[AndroidBilling] purchase " + sku + ": failed");
-            Raise(ActionProductPurchased, false, 6, "Purchase failed", purchase);
-        }
+        Console.WriteLine("[AndroidBilling] purchase " + sku + ": failed");
+        Raise(ActionProductPurchased, false, 6, "Purchase failed", purchase);
     }
 
     public void Consume(string sku)

@@ -1,5 +1,5 @@
 // Stand-in for the iOS native plugin (StoreKit, Game Center, iCloud, native popups): prints what it is asked, answers through the
-// static actions the game subscribes to; StoreKit answers unpaid unless a test sets IOSInAppPurchaseManager.PurchasesSucceed;
+// static actions the game subscribes to; StoreKit answers unpaid (a purchase fails);
 // iCloud keeps its key/values in icloud.dat under persistentDataPath.
 using System;
 using System.Collections.Generic;
@@ -54,8 +54,6 @@ public class IOSInAppPurchaseManager : ISN_Singleton<IOSInAppPurchaseManager>
     public static Action<ISN_Result> OnStoreKitInitComplete;
     public static Action<IOSStoreKitResult> OnTransactionComplete;
     public static Action<IOSStoreKitRestoreResult> OnRestoreComplete;
-    // Tests only: purchases succeed.
-    public static bool PurchasesSucceed;
 
     public List<IOSProductTemplate> Products = new List<IOSProductTemplate>();
 
@@ -76,13 +74,9 @@ public class IOSInAppPurchaseManager : ISN_Singleton<IOSInAppPurchaseManager>
 
     public void BuyProduct(string id)
     {
-        Console.WriteLine("[StoreKit] buy " + id + (PurchasesSucceed ? ": paid" : ": failed"));
-        IOSStoreKitResult result = new IOSStoreKitResult { ProductIdentifier = id, IsSucceeded = PurchasesSucceed };
-        result.State = PurchasesSucceed ? InAppPurchaseState.Purchased : InAppPurchaseState.Failed;
-        if (!PurchasesSucceed)
-        {
-            result.Error = new ISN_Error { Code = 0, Description = "Purchase failed" };
-        }
+        Console.WriteLine("[StoreKit] buy " + id + ": failed");
+        IOSStoreKitResult result = new IOSStoreKitResult { ProductIdentifier = id, State = InAppPurchaseState.Failed };
+        result.Error = new ISN_Error { Code = 0, Description = "Purchase failed" };
         if (OnTransactionComplete != null)
         {
             OnTransactionComplete(result);

@@ -86,6 +86,11 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            foreach (GameObject go in Objects)
+            {
+                go.Destroyed = true;
+                go.Components.ForEach(c => c.Destroyed = true);
+            }
             Objects.Clear();
             Built.Clear();
             Coroutines.Clear();

@@ -160,9 +160,15 @@ public class GooglePlaySavedGamesManager : Singleton<GooglePlaySavedGamesManager
         Console.WriteLine("[GooglePlay] show saved games UI " + title);
     }
 
+    // The saves come back on the next frame, as from the network.
     public void LoadAvailableSavedGames()
     {
         Console.WriteLine("[GooglePlay] load saved games");
+        Invoke("SavedGamesLoaded", 0);
+    }
+
+    private void SavedGamesLoaded()
+    {
         if (ActionAvailableGameSavesLoaded != null)
         {
             ActionAvailableGameSavesLoaded(new GooglePlayResult { IsSucceeded = true });

@@ -87,7 +87,7 @@ namespace Example
             GameObject canvas = Canvas("PopupCanvas");
             Add<PopupController>(Obj("PopupController"), ("CanvasObject", canvas.GetComponent<Canvas>()),
                 ("LoadingPopup", Popup<PopupEndTutorialController>("LoadingPopup")),
-                ("_popupFail", Popup<PopupLevelFailController>("PopupLevelFail", ("RestartButton", "_replayButton"))),
+                ("_popupFail", Popup<PopupLevelFailController>("PopupLevelFail", ("RestartButton", "_replayButton"), ("SwitchTransparency", "_eyeButton"))),
                 ("_popupWin", Popup<PopupLevelCompleteController>("PopupLevelComplete", ("NextLevelButton", "_nextButton"))),
                 ("_popupPause", Popup<PopupPauseController>("PopupPause")),
                 ("_popupRevive", Popup<PopupReviveController>("PopupRevive", ("ButtonFreeRevive", "_buttonReviveFree"))),
@@ -355,7 +355,7 @@ namespace Example
         /// <summary>
         /// A popup prefab: the controller on an image, its serialized fields filled, and a button for each
         /// public listener, named after it ("ButtonClosePressedListener" is "ButtonClose"), or the listener
-        /// put on the serialized button that the aliases name.
+        /// (or another method the aliases name) put on the serialized button that the aliases name.
         /// </summary>
         private static GameObject Popup<T>(string name, params (string Button, string Field)[] aliases) where T : MonoBehaviour
         {
@@ -363,7 +363,7 @@ namespace Example
             Add<Image>(popup);
             T controller = popup.AddComponent<T>();
             foreach (MethodInfo method in typeof(T).GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)
-                .Where(m => m.Name.EndsWith("Listener") && m.GetParameters().Length == 0))
+                .Where(m => (m.Name.EndsWith("Listener") || aliases.Any(a => a.Button == m.Name)) && m.GetParameters().Length == 0))
             {
                 string buttonName = method.Name.Replace("ActionListener", "").Replace("Listener", "").Replace("Pressed", "");
                 string field = aliases.Where(a => a.Button == buttonName).Select(a => a.Field).FirstOrDefault()

@@ -109,12 +109,12 @@ namespace Example
             return Object.FindObjectsOfType<Button>().LastOrDefault(b => b.gameObject.name == name);
         }
 
-        /// <summary>The active scene, then each active object that shows a text or a button, indented, with them.</summary>
+        /// <summary>The active scene, then each active object that shows a text, a button or a sprite, indented, with them.</summary>
         public static string Screen()
         {
             StringBuilder screen = new StringBuilder("Scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "\n");
             foreach (GameObject root in Host.Live().Where(g => g.transform.parent == null && g.activeSelf
-                && (g.GetComponentInChildren<Text>() != null || g.GetComponentInChildren<Button>() != null)))
+                && (g.GetComponentInChildren<Text>() != null || g.GetComponentInChildren<Button>() != null || g.GetComponentInChildren<SpriteRenderer>() != null)))
             {
                 Describe(root, 1, screen);
             }
@@ -128,6 +128,10 @@ namespace Example
             if (text != null)
             {
                 screen.Append(" \"").Append(text.text).Append('"');
+            }
+            if (go.GetComponent<SpriteRenderer>() != null)
+            {
+                screen.Append(' ').Append(go.transform.position);
             }
             Button button = go.GetComponent<Button>();
             if (button != null)

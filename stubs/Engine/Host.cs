@@ -396,7 +396,7 @@ namespace UnityEngine
 
         private static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
         {
-            GameObject go = new GameObject(source.name) { tag = source.tag, layer = source.layer, ActiveRaw = source.ActiveRaw };
+            GameObject go = new GameObject(source.name) { tag = source.tag, ActiveRaw = source.ActiveRaw };
             map[source] = go;
             RectTransform from = (RectTransform)source.transform, to = (RectTransform)go.transform;
             to.localPosition = from.localPosition;
@@ -459,14 +459,6 @@ namespace UnityEngine
             Coroutines.Add(co);
             Advance(co);
             return co;
-        }
-
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (Coroutine co in Coroutines.Where(c => c.Owner == (object)owner))
-            {
-                co.Done = true;
-            }
         }
 
         private static void RunCoroutines(bool endOfFrame)
@@ -541,14 +533,9 @@ namespace UnityEngine
             Invokes.Add((owner, method, Time.time + delay));
         }
 
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
+        internal static void CancelInvoke(MonoBehaviour owner)
         {
-            Invokes.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return Invokes.Any(i => i.Owner == (object)owner && i.Method == method);
+            Invokes.RemoveAll(i => i.Owner == (object)owner);
         }
 
         private static void RunInvokes()

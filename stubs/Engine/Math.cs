@@ -19,11 +19,6 @@ namespace UnityEngine
             get { return (float)Math.Sqrt(x * x + y * y); }
         }
 
-        public static Vector2 zero
-        {
-            get { return new Vector2(0, 0); }
-        }
-
         public static Vector2 operator +(Vector2 a, Vector2 b)
         {
             return new Vector2(a.x + b.x, a.y + b.y);
@@ -198,16 +193,6 @@ namespace UnityEngine
         public static float Cos(float f)
         {
             return (float)Math.Cos(f);
-        }
-
-        public static float Clamp01(float f)
-        {
-            return Math.Max(0, Math.Min(1, f));
-        }
-
-        public static float Lerp(float a, float b, float t)
-        {
-            return a + (b - a) * Clamp01(t);
         }
     }
 

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -52,11 +51,6 @@ namespace UnityEngine
         }
 
         public static void Destroy(Object obj)
-        {
-            Host.QueueDestroy(obj);
-        }
-
-        public static void Destroy(Object obj, float delay)
         {
             Host.QueueDestroy(obj);
         }
@@ -129,13 +123,6 @@ namespace UnityEngine
         }
 
         public string tag { get; set; }
-
-        public int layer { get; set; }
-
-        public Scene scene
-        {
-            get { return new Scene(transform.root.gameObject.SceneName); }
-        }
 
         public bool activeSelf
         {
@@ -276,24 +263,9 @@ namespace UnityEngine
             return gameObject.GetComponent(type);
         }
 
-        public T[] GetComponents<T>()
-        {
-            return gameObject.GetComponents<T>();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            return gameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return gameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return gameObject.GetComponentInParent<T>();
         }
 
         public bool CompareTag(string value)
@@ -318,11 +290,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return _enabled && gameObject.activeInHierarchy; }
-        }
     }
 
     public class MonoBehaviour : Behaviour
@@ -332,19 +299,6 @@ namespace UnityEngine
             return Host.StartCoroutine(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.Done = true;
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            Host.StopCoroutines(this);
-        }
-
         public void Invoke(string methodName, float time)
         {
             Host.Invoke(this, methodName, time);
@@ -352,23 +306,9 @@ namespace UnityEngine
 
         public void CancelInvoke()
         {
-            Host.CancelInvoke(this, null);
+            Host.CancelInvoke(this);
         }
 
-        public void CancelInvoke(string methodName)
-        {
-            Host.CancelInvoke(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Host.IsInvoking(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     /// <summary>Positions add up along the parents; rotation and scale do not move children.</summary>
@@ -380,7 +320,6 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
         public Quaternion rotation { get; set; } = Quaternion.identity;
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
 
         public Transform parent
         {
@@ -391,11 +330,6 @@ namespace UnityEngine
         public Transform root
         {
             get { return _parent == null ? this : _parent.root; }
-        }
-
-        public int childCount
-        {
-            get { return Children.Count; }
         }
 
         public Vector3 position
@@ -438,16 +372,6 @@ namespace UnityEngine
                 _parent.Children.Remove(this);
                 _parent.Children.Insert(Math.Min(index, _parent.Children.Count), this);
             }
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
-        public Transform GetChild(int index)
-        {
-            return Children[index];
         }
 
         public Transform Find(string childName)

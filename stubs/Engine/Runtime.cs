@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public static float timeScale { get; set; } = 1;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
@@ -20,7 +19,6 @@ namespace UnityEngine
         internal static void Advance(float frameTime)
         {
             frameCount++;
-            unscaledDeltaTime = frameTime;
             deltaTime = frameTime * timeScale;
             time += deltaTime;
             realtimeSinceStartup += frameTime;
@@ -29,7 +27,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             timeScale = 1;
-            deltaTime = unscaledDeltaTime = time = realtimeSinceStartup = 0;
+            deltaTime = time = realtimeSinceStartup = 0;
             frameCount = 0;
         }
     }
@@ -258,11 +256,6 @@ namespace UnityEngine
             Values[key] = value;
         }
 
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
         public static void DeleteAll()
         {
             Values.Clear();
@@ -322,10 +315,6 @@ namespace UnityEngine
             _floats[propertyName] = value;
         }
 
-        public float GetFloat(string propertyName)
-        {
-            return _floats.TryGetValue(propertyName, out float v) ? v : 0;
-        }
     }
 
     public class Renderer : Component
@@ -349,7 +338,6 @@ namespace UnityEngine
 
     public class Rigidbody2D : Component
     {
-        public float gravityScale { get; set; } = 1;
     }
 
     public class Collider2D : Behaviour

@@ -362,8 +362,8 @@ namespace Example
             GameObject popup = Obj(name);
             Add<Image>(popup);
             T controller = popup.AddComponent<T>();
-            foreach (MethodInfo method in typeof(T).GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)
-                .Where(m => (m.Name.EndsWith("Listener") || aliases.Any(a => a.Button == m.Name)) && m.GetParameters().Length == 0))
+            foreach (MethodInfo method in typeof(T).GetMethods(BindingFlags.Instance | BindingFlags.Public)
+                .Where(m => m.DeclaringType.Assembly == typeof(T).Assembly && (m.Name.EndsWith("Listener") || aliases.Any(a => a.Button == m.Name)) && m.GetParameters().Length == 0))
             {
                 string buttonName = method.Name.Replace("ActionListener", "").Replace("Listener", "").Replace("Pressed", "");
                 string field = aliases.Where(a => a.Button == buttonName).Select(a => a.Field).FirstOrDefault()

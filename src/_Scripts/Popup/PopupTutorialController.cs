@@ -1,29 +1,9 @@
-using System;
-using Assets._Scripts.Util;
-using UnityEngine;
-
 namespace Assets._Scripts.Popup
 {
-    public class PopupTutorialController : MonoBehaviour
+    /// <summary>
+    /// The popup a tutorial level opens with; its close button works as the end-of-tutorial popup's does.
+    /// </summary>
+    public class PopupTutorialController : PopupEndTutorialController
     {
-        public Action CloseButtonPressedAction;
-
-        public void Start()
-        {
-            UIUtils.SetHighlight();
-        }
-
-        public void CloseButtonPressedListener()
-        {
-            FindObjectOfType<PopupController>().HidePopup(PopupHidedWithCloseButtonPressed);
-        }
-
-        private void PopupHidedWithCloseButtonPressed()
-        {
-            if (null != CloseButtonPressedAction)
-            {
-                CloseButtonPressedAction();
-            }
-        }
     }
 }

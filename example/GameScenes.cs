@@ -188,7 +188,7 @@ namespace Example
             ActorController actor2 = Actor("Actor2", player, 0.6f);
             PlayerController playerController = Add<PlayerController>(player, ("_actor1", actor1), ("_actor2", actor2), ("_jumpDuration", 1f));
             LevelController level = Add<LevelController>(Obj("LevelController"),
-                ("_bestDistancePoint", Host.MakePrefab(Sprite(Obj("BestDistance"), 0, -1))));
+                ("_bestDistancePoint", Host.MakePrefab(Sprite(Obj("BestDistance")))));
             Add<LevelBackgroundController>(Obj("Background"));
             GameObject camera = Obj("Main Camera", null, 0, 0, "MainCamera");
             Add<Camera>(camera);
@@ -206,15 +206,15 @@ namespace Example
             GameObject actor = Obj(tag, player, x, -3, tag);
             Add<Rigidbody2D>(actor);
             Add<BoxCollider2D>(actor, ("<size>k__BackingField", new Vector2(0.8f, 2)));
-            GameObject body = Sprite(Obj("Body", actor), 0, 0);
+            GameObject body = Sprite(Obj("Body", actor));
             ActorController controller = Add<ActorController>(actor, ("_actorTransform", body.transform), ("_actorRenderer", body.GetComponent<SpriteRenderer>()));
             GameObject defaultState = Obj("DefaultState", body);
             GameObject jugglerState = Obj("JugglerState", body);
             Add<ActorAnimationController>(actor, ("_defaultState", defaultState), ("_jugglerState", jugglerState),
                 ("_defaultAnimation", Add<SkeletonAnimation>(Obj("DefaultSkeleton", defaultState))),
                 ("_jugglerAnimation", Add<SkeletonAnimation>(Obj("JugglerSkeleton", jugglerState))),
-                ("_defaultDissolve", Sprite(Inactive(Obj("DefaultDissolve", body)), 0, 0).GetComponent<SpriteRenderer>()),
-                ("_jugglerDissolve", Sprite(Inactive(Obj("JugglerDissolve", body)), 0, 0).GetComponent<SpriteRenderer>()),
+                ("_defaultDissolve", Sprite(Inactive(Obj("DefaultDissolve", body))).GetComponent<SpriteRenderer>()),
+                ("_jugglerDissolve", Sprite(Inactive(Obj("JugglerDissolve", body))).GetComponent<SpriteRenderer>()),
                 ("_defaultSilouhette", Inactive(Obj("DefaultSilhouette", body)).transform),
                 ("_jugglerSilouhette", Inactive(Obj("JugglerSilhouette", body)).transform),
                 ("DissolveParticle", Add<ParticleSystem>(Inactive(Obj("DissolveParticle", actor)))));
@@ -245,7 +245,7 @@ namespace Example
                     ("_tutorialPrefab", screen), ("_isRightButtonEnabled", isSwitch));
                 Trigger(Obj("TutorialStopLine", root, 10, 0, "TutorialStopLine"));
                 Trigger(Obj("TutorialEnd", root, 24, 0, "TutorialEnd"));
-                Add<SpriteBlinkAnimationController>(Sprite(Obj("Arrow", root, 10, 2), 0, 0),
+                Add<SpriteBlinkAnimationController>(Sprite(Obj("Arrow", root, 10, 2)),
                     ("_ease", Ease.Linear), ("_alpha", 0.2f), ("_duration", 0.5f));
                 if (!isSwitch)
                 {
@@ -266,7 +266,7 @@ namespace Example
         {
             GameObject group = Obj(name + "Group", obstacles, x);
             Add<LevelItemsActivityController>(group);
-            GameObject obstacle = Sprite(Obj(name, group, 0, y, tag), 0, 0);
+            GameObject obstacle = Sprite(Obj(name, group, 0, y, tag));
             Add<BoxCollider2D>(obstacle);
             if (typeof(T) != typeof(LevelItemsActivityController))
             {
@@ -311,7 +311,7 @@ namespace Example
             return canvas;
         }
 
-        private static GameObject Sprite(GameObject go, float x, float y)
+        private static GameObject Sprite(GameObject go)
         {
             go.AddComponent<SpriteRenderer>();
             return go;

@@ -178,15 +178,6 @@ namespace UnityEngine
             DestroyQueue.Clear();
         }
 
-        /// <summary>Sends OnApplicationPause to every live script, as the device does when the app goes to the background.</summary>
-        public static void Pause(bool paused)
-        {
-            foreach (MonoBehaviour b in Behaviours().ToList())
-            {
-                Call(b, "OnApplicationPause", paused);
-            }
-        }
-
         internal static void Quit()
         {
             foreach (MonoBehaviour b in Behaviours().ToList())

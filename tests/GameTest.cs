@@ -100,6 +100,13 @@ namespace Tests
             Wait(4);
         }
 
+        /// <summary>A store product id, as the game's Android purchase class names it.</summary>
+        protected static string ProductId(string constant)
+        {
+            return (string)typeof(Assets._Scripts.Store.AndroidInAppPurchase)
+                .GetField(constant, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        }
+
         protected static Vector3 ActorPosition(int actor)
         {
             return GameObject.FindWithTag("Actor" + actor).transform.localPosition;

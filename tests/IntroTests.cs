@@ -49,7 +49,7 @@ namespace Tests
             Tap("ButtonCoinsPack1");
             Tap("ButtonCoinsPack2");
             Tap("ButtonCoinsPack3");
-            Assert.Contains("[AndroidBilling] purchase com.brirelia.parallyzed.coinpack3: failed", Output.ToString());
+            Assert.Contains("[AndroidBilling] purchase " + ProductId("CoinsPack3Id") + ": failed", Output.ToString());
             Assert.Equal(100, Data.Coins);
         }
 
@@ -62,7 +62,7 @@ namespace Tests
             Tap("Level2");
             Wait(0.5f);
             Tap("Level2");
-            Assert.Contains("com.brirelia.parallyzed.key: failed", Output.ToString());
+            Assert.Contains(ProductId("UnlockLevelKeyId") + ": failed", Output.ToString());
             Assert.False(Data.NoAdsBought);
             Assert.False(Data.IsPremiumVersion);
             Assert.False(Data.IsLevelUnlocked(2));

@@ -26,7 +26,7 @@ namespace Tests
         private static GP_Snapshot Snapshot(string description)
         {
             GP_Snapshot snapshot = new GP_Snapshot();
-            snapshot.meta.Title = "Parralyzed";
+            snapshot.meta.Title = "save";
             snapshot.meta.Description = description;
             return snapshot;
         }
@@ -249,7 +249,7 @@ namespace Tests
                 AndroidInAppPurchaseManager.ActionProductConsumed(new BillingResult
                 {
                     IsSuccess = true,
-                    Purchase = new GooglePurchaseTemplate { SKU = "com.brirelia.parallyzed.coinpack" + (i + 1) }
+                    Purchase = new GooglePurchaseTemplate { SKU = ProductId("CoinsPack" + (i + 1) + "Id") }
                 });
                 coins += packs[i];
                 Assert.Equal(coins, Data.Coins);

@@ -17,7 +17,7 @@ namespace Tests
         {
             using RSA rsa = RSA.Create(bits);
             string key = Convert.ToBase64String(rsa.ExportSubjectPublicKeyInfo());
-            const string json = "{\"productId\":\"com.brirelia.parallyzed.removeads\"}";
+            const string json = "{\"productId\":\"removeads\"}";
             string signature = Convert.ToBase64String(rsa.SignData(Encoding.UTF8.GetBytes(json), HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1));
 
             Assert.True(AndroidIAPSecurity.Verify(json, signature, key));
@@ -47,7 +47,7 @@ namespace Tests
         public void ThePlaceholderKeyRefusesAPaidPurchase()
         {
             int coins = Data.Coins;
-            foreach (string sku in new[] { "com.brirelia.parallyzed.removeads", "com.brirelia.parallyzed.premium" })
+            foreach (string sku in new[] { ProductId("RemoveAdsId"), ProductId("PremiumId") })
             {
                 AndroidInAppPurchaseManager.ActionProductPurchased(new BillingResult
                 {

@@ -100,6 +100,19 @@ namespace Tests
             Wait(4);
         }
 
+        /// <summary>The revive popup's close button shows once half its time is up.</summary>
+        protected static void CloseRevive()
+        {
+            Wait(2.5f);
+            Tap("ButtonClose");
+            Wait(0.5f);
+        }
+
+        protected static float LevelX
+        {
+            get { return GameObject.FindWithTag("Level").transform.position.x; }
+        }
+
         /// <summary>A store product id, as the game's Android purchase class names it.</summary>
         protected static string ProductId(string constant)
         {

@@ -8,11 +8,6 @@ namespace Tests
 {
     public class GameplayTests : GameTest
     {
-        private static float LevelX
-        {
-            get { return GameObject.FindWithTag("Level").transform.position.x; }
-        }
-
         [Fact]
         public void StartsThroughTheTrailerToTheIntro()
         {

@@ -145,9 +145,7 @@ namespace Tests
             Tap("Leaderboard");
             Data.IsFreeReviveShown = true;
             LoseLevel(2);
-            Wait(2.5f);
-            Tap("ButtonClose");
-            Wait(0.5f);
+            CloseRevive();
             Tap("ShareButton");
             Tap("GameCenterButton");
             string output = Output.ToString();

@@ -9,19 +9,6 @@ namespace Tests
 {
     public class LossTests : GameTest
     {
-        private static float LevelX
-        {
-            get { return GameObject.FindWithTag("Level").transform.position.x; }
-        }
-
-        /// <summary>The revive popup's close button shows once half its time is up.</summary>
-        private static void CloseRevive()
-        {
-            Wait(2.5f);
-            Tap("ButtonClose");
-            Wait(0.5f);
-        }
-
         [Fact]
         public void TheFirstLossOffersAFreeReviveThatRunsOnBlinking()
         {

@@ -126,7 +126,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs frames until the scaled or unscaled seconds have passed.</summary>
+        /// <summary>Runs frames for that many seconds of the host's (unscaled) time.</summary>
         public static void Wait(float seconds, float deltaTime = 1f / 60)
         {
             Frames((int)Math.Ceiling(seconds / deltaTime), deltaTime);

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Assets._Scripts;
 using Assets._Scripts.Pack;
@@ -77,7 +78,7 @@ namespace Tests
             Tap("ButtonPlay");
             Wait(0.5f);
             Assert.True(Data.IsRoofbotCrossPromoPopupShown);
-            Assert.Contains("open URL https://play.google.com/store/apps/details?id=com.examplestudio.roofbot", Output.ToString());
+            Assert.Contains("ingame_crosspromo", Output.ToString());
             Unlock(3);
             WinLevel(3);
             Tap("ButtonSure");
@@ -150,6 +151,7 @@ namespace Tests
             Tap("GameCenterButton");
             string output = Output.ToString();
             Assert.Contains("open URL https://twitter.com/intent/tweet?text=LEVEL%201%3A%20", output);
+            Assert.Contains(Uri.EscapeDataString(IntroController.GameLink), output);
             Assert.Equal(2, output.Split("[UM] show leaderboards UI").Length - 1);
         }
 

@@ -17,7 +17,7 @@ namespace Assets._Scripts
     public class IntroController : MonoBehaviour
     {
         private const int UnlockedLevelCountToUnlockNextPack = 2;
-        private const string ParallyzedGooglePlayLink = "https://play.google.com/store/apps/details?id=com.brirelia.parallyzed";
+        public const string ParallyzedGooglePlayLink = "https://play.google.com/store/apps/details?id=com.brirelia.parallyzed", GameLink = ParallyzedGooglePlayLink;
 
         [SerializeField] 
         private Button[] _packButtons;

@@ -11,7 +11,6 @@ namespace Assets._Scripts
     public class SocialController : MonoBehaviour
     {
         private const string TweetUrl = "https://twitter.com/intent/tweet?text=";
-        private const string GameLink = "https://play.google.com/store/apps/details?id=com.brirelia.parallyzed";
 
         private void Awake()
         {
@@ -20,7 +19,7 @@ namespace Assets._Scripts
 
         public void SharelMedia()
         {
-            Share(GameLink);
+            Share(IntroController.GameLink);
         }
 
         public void ShareLevelFailOnTwitterWithGif(string file)

@@ -32,6 +32,19 @@ namespace Tests
         }
 
         [Fact]
+        public void ThePackShownAgainIsThePackPlayed()
+        {
+            Unlock(2);
+            Tap("Pack1");
+            Tap("Pack0");
+            Tap("Play");
+            Assert.Contains("Last unlocked level: 2", Output.ToString());
+            Tap("Level2");
+            Wait(3);
+            Assert.True(Host.IsSceneLoaded("Pack0Level2"));
+        }
+
+        [Fact]
         public void ActorsJumpAndLandAndSwitchPlacesEvenInTheAir()
         {
             StartLevel(2);

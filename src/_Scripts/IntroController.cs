@@ -182,6 +182,7 @@ namespace Assets._Scripts
             _currentPack = _packItems[packId];
             _currentPack.SetActive(true);
             _currentPack.GetComponent<PackController>().enabled = true;
+            _currentPack.GetComponent<PackController>().InitPack();
             _currentPack.GetComponent<PackController>().SetUiButtons(UIButtons);
             _currentPack.GetComponent<PackController>().LevelSelectedAction += LevelSelectedListener;
 

@@ -27,8 +27,13 @@ namespace Assets._Scripts.Pack
             _controllers = FindObjectOfType<GeneralController>();
             _applicationController = FindObjectOfType<ApplicationController>();
             _userData = FindObjectOfType<UserData>();
-            _userData.InitPack(_packId, _levelButtons.Length, _unlockedLevelInitialCount - 1);
+            InitPack();
             InitButtons();
+        }
+
+        public void InitPack()
+        {
+            _userData.InitPack(_packId, _levelButtons.Length, _unlockedLevelInitialCount - 1);
         }
 
         void Start()

@@ -254,7 +254,7 @@ namespace Example
                 return;
             }
             Obstacle<HedgehogObstacleCantroller>(obstacles, "Hedgehog", HedgehogX, -3.5f, "Obstacle");
-            Add<FireObstacleController>(Obstacle<LevelItemsActivityController>(obstacles, "Fire", 16, 3, "Obstacle"));
+            Add<FireObstacleController>(Obstacle<LevelItemsActivityController>(obstacles, "Fire", 36, 0, "Obstacle"));
             Add<StateProperties>(Trigger(Obj("Switcher", root, 20, 0, "Switcher")), ("_playerState", Mode.Juggler));
             Obstacle<JugglerObstacleController>(obstacles, "Juggler", 24, -3, "Untagged");
             Obstacle<BatObstacleController>(obstacles, "Bat", 28, 3, "Obstacle");

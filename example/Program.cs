@@ -101,7 +101,7 @@ namespace Example
                 Console.WriteLine("[Input] no active button " + name + (button == null ? "" : " is interactable"));
                 return;
             }
-            button.onClick.Invoke();
+            Host.Run(button.onClick.Invoke);
         }
 
         private static Button FindButton(string name)

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Assets._Scripts;
 using Assets._Scripts.Level;
@@ -81,6 +82,21 @@ namespace Tests
             Wait(0.5f);
             Assert.True(LevelX < 0);
             Assert.Equal(2, Data.GetLevelAttemptCount(2));
+        }
+
+        [Fact]
+        public void AJumpIntoTheFireAfterTheJugglersPassBurnsWithItsOwnSound()
+        {
+            StartLevel(2);
+            Wait(1.1f);
+            Tap("Left");
+            Wait(2.9f);
+            Tap("Left");
+            Wait(1);
+            string output = Output.ToString();
+            Assert.Contains("[Audio] play firePassSound in", output);
+            Assert.Contains("[Audio] play firePassSound" + Environment.NewLine, output);
+            Assert.Contains("[Particles] play playerObstacle", output);
         }
 
         [Fact]

@@ -610,6 +610,19 @@ namespace UnityEngine
             return method;
         }
 
+        /// <summary>Runs a script's callback (a tween's, a tapped button's) under the same catch-and-log as the others.</summary>
+        public static void Run(Action callback)
+        {
+            try
+            {
+                callback();
+            }
+            catch (Exception e)
+            {
+                Report(e);
+            }
+        }
+
         /// <summary>A script's exception is logged and the frame goes on, as in the engine; tests read Errors.</summary>
         private static void Report(Exception e)
         {

@@ -376,23 +376,37 @@ namespace UnityEngine
         public bool loop { get; set; }
         public float volume { get; set; } = 1;
         public float pitch { get; set; } = 1;
-        public bool isPlaying { get; private set; }
+        // Every clip here plays this long; a sound that doesn't loop stops when its clip has played.
+        private const float ClipLength = 1;
+        private bool _playing;
+        private float _endsAt;
+
+        public bool isPlaying
+        {
+            get { return _playing && (loop || Time.realtimeSinceStartup < _endsAt); }
+        }
 
         public void Play()
         {
-            isPlaying = true;
+            Begin(0);
             Console.WriteLine("[Audio] play " + gameObject.name);
         }
 
         public void PlayDelayed(float delay)
         {
-            isPlaying = true;
+            Begin(delay);
             Console.WriteLine("[Audio] play " + gameObject.name + " in " + delay.ToString("0.00") + " s");
         }
 
         public void Stop()
         {
-            isPlaying = false;
+            _playing = false;
+        }
+
+        private void Begin(float delay)
+        {
+            _playing = true;
+            _endsAt = Time.realtimeSinceStartup + delay + ClipLength;
         }
     }
 

@@ -125,7 +125,10 @@ namespace DG.Tweening
                 return;
             }
             Running.Remove(this);
-            _onComplete?.Invoke();
+            if (_onComplete != null)
+            {
+                Host.Run(() => _onComplete());
+            }
         }
 
         private float Eased(float t)

@@ -31,6 +31,14 @@ namespace Assets._Scripts
                 GooglePlayConnection.ActionConnectionResultReceived += ActionConnectionResultReceived;
                 GooglePlayConnection.Instance.Connect();
             }
+#if UNITY_IOS
+            if (!GameCenterManager.IsPlayerAuthenticated)
+            {
+                GameCenterManager.OnAuthFinished -= OnAuthFinished;
+                GameCenterManager.OnAuthFinished += OnAuthFinished;
+                GameCenterManager.Init();
+            }
+#endif
         }
 
         private void ActionConnectionResultReceived(GooglePlayConnectionResult result)

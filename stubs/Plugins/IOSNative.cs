@@ -57,9 +57,12 @@ public class IOSInAppPurchaseManager : ISN_Singleton<IOSInAppPurchaseManager>
 
     public List<IOSProductTemplate> Products = new List<IOSProductTemplate>();
 
+    public bool IsStoreLoaded { get; private set; }
+
     public void LoadStore(bool forceReload)
     {
         Console.WriteLine("[StoreKit] load store");
+        IsStoreLoaded = true;
         if (OnStoreKitInitComplete != null)
         {
             OnStoreKitInitComplete(new ISN_Result { IsSucceeded = true });
@@ -109,6 +112,32 @@ public class GK_AchievementTemplate
 public static class GameCenterManager
 {
     private static readonly Dictionary<string, GK_AchievementTemplate> Achievements = new Dictionary<string, GK_AchievementTemplate>();
+
+    public static Action<ISN_Result> OnAuthFinished;
+
+    static GameCenterManager()
+    {
+        Host.Resetting += () => IsPlayerAuthenticated = false;
+    }
+
+    public static bool IsPlayerAuthenticated { get; private set; }
+
+    // The local player signs in; the answer comes on the next frame, as from the network.
+    public static void Init()
+    {
+        Console.WriteLine("[GameCenter] sign in");
+        Action answer = null;
+        answer = () =>
+        {
+            Host.Frame -= answer;
+            IsPlayerAuthenticated = true;
+            if (OnAuthFinished != null)
+            {
+                Host.Run(() => OnAuthFinished(new ISN_Result { IsSucceeded = true }));
+            }
+        };
+        Host.Frame += answer;
+    }
 
     public static void ReportScore(double score, string leaderboardId)
     {

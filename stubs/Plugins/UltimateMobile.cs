@@ -26,6 +26,10 @@ public class UM_InAppPurchaseManager
 
     public bool IsConnected
     {
+#if UNITY_IOS
+        get { return IOSInAppPurchaseManager.Instance.IsStoreLoaded; }
+#else
         get { return AndroidInAppPurchaseManager.Client.IsConnected; }
+#endif
     }
 }

@@ -6,7 +6,11 @@ namespace Assets._Scripts.GameServices
     {
         public LeaderboardId()
         {
+#if UNITY_IOS
+            InitIOS();
+#else
             InitAndroid();
+#endif
 
             InitLevelCompleteAchievementList();
         }

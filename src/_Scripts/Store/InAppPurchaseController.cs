@@ -21,7 +21,11 @@ namespace Assets._Scripts.Store
 			_analyticsController = FindObjectOfType<AnalyticsController>();
 			_popupController = FindObjectOfType<PopupController>();
 
+#if UNITY_IOS
+			_inAppPurchase = new IosInAppPurchase(_economyController, _userData, _analyticsController, _popupController);
+#else
 			_inAppPurchase = new AndroidInAppPurchase(_economyController, _userData, _analyticsController, _popupController);
+#endif
 		}
 
 		private void Start()

@@ -1,5 +1,7 @@
 #if UNITY_IOS
+using System.Collections.Generic;
 using System.IO;
+using Assets._Scripts.Pack;
 using Assets._Scripts.GameServices;
 using UnityEngine;
 using UnityEngine.UI;
@@ -22,6 +24,13 @@ namespace Tests
             Install();
             Assert.True(Data.IsLevelPassed(2));
             Assert.True(GameObject.Find("Level3").GetComponent<Button>().interactable);
+
+            // Each change another device makes to the store in this run is merged.
+            PackProgression other = new PackProgression(0, 4, 3);
+            iCloudManager.OnStoreDidChangeExternally(new List<iCloudData> { new iCloudData { stringValue = RulesTests.SavedGame(other) } });
+            other.LevelProgressionList[1].DieCount = 9;
+            iCloudManager.OnStoreDidChangeExternally(new List<iCloudData> { new iCloudData { stringValue = RulesTests.SavedGame(other) } });
+            Assert.Equal(9, Data.GetLevelDieCount(1));
         }
 
         [Fact]

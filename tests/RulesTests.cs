@@ -18,7 +18,7 @@ namespace Tests
     public class RulesTests : GameTest
     {
         /// <summary>A saved progression as the game writes it: the packs' json in base64.</summary>
-        private static string SavedGame(params PackProgression[] packs)
+        internal static string SavedGame(params PackProgression[] packs)
         {
             return Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(packs)));
         }
@@ -42,7 +42,8 @@ namespace Tests
             Data.SetLevelPassedDistancePercent(0, 60, 24f);
             Data.SetLevelUnlocked(1);
 
-            PackProgression cloud = new PackProgression(0, 4, 2);
+            PackProgression cloud = new PackProgression(0, 5, 2);
+            cloud.LevelProgressionList[4].PassedDistancePercent = 70; // a level this install doesn't have yet
             LevelProgression level = cloud.LevelProgressionList[0];
             level.AttemptCount = 2;
             level.DieCount = 3;
@@ -66,6 +67,31 @@ namespace Tests
             Assert.False(Data.IsLevelUnlocked(3));
             Assert.Equal(2, Data.GetPackLastUnlockLevelId(0));
             Assert.Equal(3, Data.GetPackLastUnlockLevelId(1));
+            Assert.Equal(70, Data.GetLevelPassedDistancePercent(4));
+
+            // A later conflict in the same run is merged too.
+            GooglePlaySavedGamesManager.ActionConflict(new GP_SnapshotConflict
+            {
+                Snapshot = Snapshot(SavedGame(new PackProgression(0, 4, 3))),
+                ConflictingSnapshot = Snapshot(SavedGame(new PackProgression(0, 4, 0)))
+            });
+            Wait(1);
+            Assert.True(Data.IsLevelUnlocked(3));
+        }
+
+        [Fact]
+        public void APackSetUpBeforeThePackBeforeItKeepsItsPlaceThroughASync()
+        {
+            Data.InitPack(2, 4, 3);
+            GooglePlaySavedGamesManager.ActionConflict(new GP_SnapshotConflict
+            {
+                Snapshot = Snapshot(SavedGame(new PackProgression(0, 4, 0))),
+                ConflictingSnapshot = Snapshot(SavedGame(new PackProgression(0, 4, 0)))
+            });
+            Wait(1);
+            Data.InitPack(1, 4, 0);
+            Assert.Equal(3, Data.GetPackLastUnlockLevelId(2));
+            Assert.Equal(0, Data.GetPackLastUnlockLevelId(1));
         }
 
         [Fact]

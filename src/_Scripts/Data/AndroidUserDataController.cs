@@ -28,7 +28,6 @@ namespace Assets._Scripts.Data
         }
         void GameSaveConflictLoadedListener()
         {
-            _controllers.GooglePlaySave.GameSaveConflictLoadedAction -= GameSaveConflictLoadedListener;
             MergeDeserializePackProgressionByList(_controllers.GooglePlaySave.ConflictedPackProgressionStringList);
         }
 

@@ -26,7 +26,6 @@ namespace Assets._Scripts.Data
         }
         void ICloudGameSaveConflictLoadedListener()
         {
-            _controllers.ICloudSave.GameSaveConflictLoadedAction -= ICloudGameSaveConflictLoadedListener;
             MergeDeserializePackProgressionByList(_controllers.ICloudSave.ConflictedPackProgressionStringList);
         }
 

@@ -266,14 +266,13 @@ namespace Assets._Scripts.Data
             var packProgressionList = new List<PackProgression>();
             for (var packProgressionCounter = 0;; packProgressionCounter++)
             {
-                if (_packProgressionList.ElementAtOrDefault(packProgressionCounter) == null &&
-                    serverPackProgressionList.ElementAtOrDefault(packProgressionCounter) == null)
+                if (packProgressionCounter >= Math.Max(_packProgressionList.Count, serverPackProgressionList.Count))
                 {
                     break;
                 }
    
                 var resultPackProgression = _packProgressionList.ElementAtOrDefault(packProgressionCounter) == null || serverPackProgressionList.ElementAtOrDefault(packProgressionCounter) == null
-                    ? (_packProgressionList.ElementAtOrDefault(packProgressionCounter) != null ? _packProgressionList[packProgressionCounter] : serverPackProgressionList[packProgressionCounter])
+                    ? (_packProgressionList.ElementAtOrDefault(packProgressionCounter) != null ? _packProgressionList[packProgressionCounter] : serverPackProgressionList.ElementAtOrDefault(packProgressionCounter))
                     : GetSyncPackProgression(_packProgressionList[packProgressionCounter], serverPackProgressionList[packProgressionCounter]);
 
                 packProgressionList.Insert(packProgressionCounter, resultPackProgression);
@@ -286,7 +285,8 @@ namespace Assets._Scripts.Data
             localPack.LastUnlockedLevelId = Math.Max(localPack.LastUnlockedLevelId, cloudPack.LastUnlockedLevelId);
             var localProgressionList = localPack.LevelProgressionList;
             var cloudProgressionList = cloudPack.LevelProgressionList;
-            var maxCount = Math.Max(localPack.LevelCount, localPack.LevelCount);
+            localPack.CheckLevelsCountChanges(cloudPack.LevelCount);
+            var maxCount = Math.Max(localPack.LevelCount, cloudPack.LevelCount);
             for (var i = 0; i < maxCount; i++)
             {
                 var localProgress = (localProgressionList.ElementAtOrDefault(i) != null ? localProgressionList[i] : cloudProgressionList[i]);
@@ -313,7 +313,11 @@ namespace Assets._Scripts.Data
             if (_packProgressionList.ElementAtOrDefault(packId) == null)
             {
                 var newPackProgression = new PackProgression(packId, levelCount, lastUnlockLevelId);
-                _packProgressionList.Insert(packId, newPackProgression);
+                while (_packProgressionList.Count <= packId)
+                {
+                    _packProgressionList.Add(null);
+                }
+                _packProgressionList[packId] = newPackProgression;
             }
             _packProgressionList[packId].CheckLevelsCountChanges(levelCount);
             _packProgressionList[packId].InitControllers(this, _controllers);

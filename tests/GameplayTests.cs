@@ -91,6 +91,24 @@ namespace Tests
         }
 
         [Fact]
+        public void ARestartFromThePauseAtTheLevelEndLetsTheActorsJumpAgain()
+        {
+            StartLevel(2);
+            Wait(1.1f);
+            Tap("Left");
+            Wait(4);
+            Tap("Pause");
+            Wait(0.5f);
+            Tap("ButtonRestart");
+            Wait(2.5f);
+            Tap("Right");
+            Wait(1.1f);
+            Tap("Left");
+            Wait(0.3f);
+            Assert.True(ActorPosition(1).y > -1);
+        }
+
+        [Fact]
         public void TheTutorialsStopTheRunUntilTheirButtonIsPressed()
         {
             Tap("Level0");

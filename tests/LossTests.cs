@@ -74,9 +74,12 @@ namespace Tests
             Assert.True(Shows("PopupLevelFail(Clone)"));
             Assert.StartsWith("passedDistance : ", GameObject.Find("passedDistance").GetComponent<Text>().text);
             Assert.Equal(1, Data.GetLevelDieCount(2));
+            Assert.Equal(Vector3.zero, GameObject.FindWithTag("Actor1").transform.Find("DissolveParticle").localPosition);
+            typeof(LevelProperties).GetField("_startPosition", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(Find<LevelProperties>(), 2); // a level that starts 2 units in
             Tap("RestartButton");
             Wait(2.5f);
-            Assert.Equal(0, LevelX);
+            Assert.Equal(-2, LevelX);
             Assert.Equal(-0.6f, Find<PlayerController>().transform.Find("Actor1").localPosition.x, 3);
             Tap("Right");
             Wait(0.5f);

@@ -188,6 +188,7 @@ namespace Assets._Scripts
             Time.timeScale = 1;
             _recordController.StopRecording();
             _isGameStart = false;
+            _isBusy = false;
             _isPausePopupShown = false;
             _isCanCantinue = true;
             _isPlayer1HitBigHedgehog = false;
@@ -752,6 +753,7 @@ namespace Assets._Scripts
             }
             AddListeners();
             _isCanCantinue = false;
+            _isBusy = false;
             _isPlayer1HitBigHedgehog = false;
             _isGamePlaying = true;
             _playerController.ContinuePlaying();

@@ -124,7 +124,7 @@ namespace Assets._Scripts.Level {
         }
 
         public void Restart() {
-            _level.transform.position = new Vector3(0, 0, _level.transform.position.z);
+            _level.transform.position = new Vector3(-_levelProperties.StartPosition(), _level.transform.position.y, _level.transform.position.z);
             // The marker is rebuilt because the best distance may have changed during the run.
             Destroy(_bestDistanceGameObject);
             PlaceBestDistance();

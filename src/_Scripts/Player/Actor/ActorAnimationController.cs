@@ -127,7 +127,7 @@ namespace Assets._Scripts.Player.Actor
         {
             DissolveParticle.gameObject.SetActive(true);
             DissolveParticle.Play();
-            var startPosition = DissolveParticle.transform.position;
+            var startPosition = DissolveParticle.transform.localPosition;
             DissolveParticle.transform.DOLocalMoveY(-0.5f, duration).OnComplete(() =>
             {
                 DissolveParticle.transform.localPosition = startPosition;

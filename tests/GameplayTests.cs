@@ -85,6 +85,7 @@ namespace Tests
             Assert.True(Data.IsLevelPassed(2));
             Assert.True(Data.IsLevelUnlocked(3));
             Assert.Equal(150, Data.Coins);
+            Assert.Equal(226 / 255f, Find<PopupLevelCompleteController>().transform.Find("loaderImage").GetComponent<Image>().color.a, 3);
             Tap("NextLevelButton");
             Wait(4);
             Assert.True(Host.IsSceneLoaded("Pack0Level3"));

@@ -218,12 +218,22 @@ namespace Tests
             Assert.Equal(3, Count("[Heyzap] show interstitial"));
             Assert.True(Find<PopupController>().IsSecondaryPopupShown());
 
+            // The offer comes again over the fail popup while the first offer is still up: it replaces that offer alone.
+            Find<PopupController>().ShowPopupLevelFailed(33, 1);
+            for (int i = 0; i < 6; i++)
+            {
+                ads.ShowAd(true);
+            }
+            Wait(0.5f);
+            Assert.True(Shows("PopupLevelFail(Clone)"));
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<PopupRemoveAdsController>());
+
             Data.NoAdsBought = true;
             for (int i = 0; i < 6; i++)
             {
                 ads.ShowAd(true);
             }
-            Assert.Equal(3, Count("[Heyzap] show interstitial"));
+            Assert.Equal(5, Count("[Heyzap] show interstitial"));
         }
 
         [Fact]

@@ -184,6 +184,7 @@ namespace Assets._Scripts
             _currentPack.GetComponent<PackController>().enabled = true;
             _currentPack.GetComponent<PackController>().InitPack();
             _currentPack.GetComponent<PackController>().SetUiButtons(UIButtons);
+            _currentPack.GetComponent<PackController>().LevelSelectedAction -= LevelSelectedListener;
             _currentPack.GetComponent<PackController>().LevelSelectedAction += LevelSelectedListener;
 
             Debug.Log (_canvasObject.GetComponent<RectTransform>().rect.width);

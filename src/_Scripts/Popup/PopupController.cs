@@ -91,11 +91,11 @@ namespace Assets._Scripts.Popup
         /// <returns></returns>
         public GameObject ShowPopup(GameObject gObject, AnimationType type)
         {
-            _currentType = type;
             if (_currentPopup != null)
             {
                 HidePopup();
             }
+            _currentType = type;
 
             _currentPopup = Instantiate(gObject);
             _currentPopup.transform.SetParent(CanvasObject.transform, false);
@@ -136,7 +136,7 @@ namespace Assets._Scripts.Popup
         {
             if (_secondaryPopup != null)
             {
-                HidePopup();
+                HideSecondaryPopup();
             }
 
             _secondaryPopup = Instantiate(gObject);
@@ -441,6 +441,7 @@ namespace Assets._Scripts.Popup
             controller.ButtonWatchVideoPressedAction -= PopupReviveButtonContinuePressedListiner;
             controller.CloseButtonPressedAction -= PopupReviveButtonClosePressedListiner;
             controller.ButtonCoinsPressedAction -= PopupReviveButtonCoinsPressedListiner;
+            controller.ButtonFreeRevivePressedAction -= PopupReviveButtonFreeRevivePressedListiner;
         }
         #endregion        
         #region Popup Rate

@@ -70,11 +70,11 @@ namespace Assets._Scripts.Popup {
             _loaderGirl.SetActive(false);
             _loaderTextLoading.gameObject.SetActive(false);
             _loaderTextDotNet.gameObject.SetActive(false);
-            _loaderImage.color = new Color(0,0,0,255);
+            _loaderImage.color = new Color(0,0,0,1);
 	        _loaderScreen.SetActive(true);
             _loaderImage.DOFade(0, 1).OnComplete(() => {
                 _loaderScreen.SetActive(false);
-                _loaderImage.color = new Color(0, 0, 0, 226); //Different only with alpha channel
+                _loaderImage.color = new Color(0, 0, 0, 226 / 255f); //Different only with alpha channel
                 _loaderGirl.SetActive(true);
                 _loaderTextLoading.gameObject.SetActive(true);
                 _loaderTextDotNet.gameObject.SetActive(true);
@@ -86,7 +86,7 @@ namespace Assets._Scripts.Popup {
         }
 	    void Update()
 	    {
-            if (!_loaderScreen.activeSelf) {
+            if (!_loaderScreen.activeSelf || !_loaderGirl.activeSelf) {
 	            return;
 	        }
 	        if (_applicationController.IsGifAvailable() && _recordController.IsSaving) {
@@ -154,6 +154,7 @@ namespace Assets._Scripts.Popup {
         }
         private void HideLoader() {
             _loaderScreen.SetActive(false);
+            _loaderTextDotNet.DOKill();
         }
 
 	    public void SetData(int attemptCount) {

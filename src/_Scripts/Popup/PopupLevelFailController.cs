@@ -145,6 +145,7 @@ namespace Assets._Scripts.Popup {
         }
         private void HideLoader() {
             _loader.SetActive(false);
+            _textDot.DOKill();
         }
         
 

@@ -31,6 +31,17 @@ namespace Tests
             return snapshot;
         }
 
+        /// <summary>Google Play reports a conflict between these two saves, as another device's save would; the game merges them.</summary>
+        private static void Conflict(string save, string conflictingSave)
+        {
+            GooglePlaySavedGamesManager.ActionConflict(new GP_SnapshotConflict
+            {
+                Snapshot = Snapshot(save),
+                ConflictingSnapshot = Snapshot(conflictingSave)
+            });
+            Wait(1);
+        }
+
         [Fact]
         public void ConflictingSavesMergeToTheBestOfBoth()
         {
@@ -52,12 +63,7 @@ namespace Tests
             cloud.LevelProgressionList[1].IsUnlocked = false;
 
             // The first save also has pack 1, the second has pack 0 only.
-            GooglePlaySavedGamesManager.ActionConflict(new GP_SnapshotConflict
-            {
-                Snapshot = Snapshot(SavedGame(cloud, new PackProgression(1, 4, 3))),
-                ConflictingSnapshot = Snapshot(SavedGame(new PackProgression(0, 4, 0)))
-            });
-            Wait(1);
+            Conflict(SavedGame(cloud, new PackProgression(1, 4, 3)), SavedGame(new PackProgression(0, 4, 0)));
 
             Assert.Equal(5, Data.GetLevelAttemptCount(0));
             Assert.Equal(3, Data.GetLevelDieCount(0));
@@ -70,12 +76,7 @@ namespace Tests
             Assert.Equal(70, Data.GetLevelPassedDistancePercent(4));
 
             // A later conflict in the same run is merged too.
-            GooglePlaySavedGamesManager.ActionConflict(new GP_SnapshotConflict
-            {
-                Snapshot = Snapshot(SavedGame(new PackProgression(0, 4, 3))),
-                ConflictingSnapshot = Snapshot(SavedGame(new PackProgression(0, 4, 0)))
-            });
-            Wait(1);
+            Conflict(SavedGame(new PackProgression(0, 4, 3)), SavedGame(new PackProgression(0, 4, 0)));
             Assert.True(Data.IsLevelUnlocked(3));
         }
 
@@ -83,12 +84,7 @@ namespace Tests
         public void APackSetUpBeforeThePackBeforeItKeepsItsPlaceThroughASync()
         {
             Data.InitPack(2, 4, 3);
-            GooglePlaySavedGamesManager.ActionConflict(new GP_SnapshotConflict
-            {
-                Snapshot = Snapshot(SavedGame(new PackProgression(0, 4, 0))),
-                ConflictingSnapshot = Snapshot(SavedGame(new PackProgression(0, 4, 0)))
-            });
-            Wait(1);
+            Conflict(SavedGame(new PackProgression(0, 4, 0)), SavedGame(new PackProgression(0, 4, 0)));
             Data.InitPack(1, 4, 0);
             Assert.Equal(3, Data.GetPackLastUnlockLevelId(2));
             Assert.Equal(0, Data.GetPackLastUnlockLevelId(1));

@@ -539,7 +539,7 @@ namespace Assets._Scripts
         {
             RemovePlayersListeners();
             int passDistancePercent = _levelController.PassDistancePercent(_playerController.ActorHitedObsyacleLocalPosition);
-            int remainingPercentForWin = 100 - passDistancePercent;
+            int remainingPercentForWin = UserDataController.MaxPercent - passDistancePercent;
             _popupController.ShowPopupRevive(remainingPercentForWin);
         }
 
@@ -572,11 +572,11 @@ namespace Assets._Scripts
         private void LevelResolve()
         {
             _isThankYouScreenCanBeShown = _userData.IsLastPack() && _userData.IsLastLevel();
-            _userData.SetLevelPassedDistancePercent(_userData.GetLastPlayedLevelId(), 100, _levelController.LevelSize);
+            _userData.SetLevelPassedDistancePercent(_userData.GetLastPlayedLevelId(), UserDataController.MaxPercent, _levelController.LevelSize);
             _playerController.LevelResolved();
             if (LevelWinAction != null)
             {
-                LevelWinAction(_userData.LastPlayedPackId, _userData.GetLastPlayedLevelId(), 100);
+                LevelWinAction(_userData.LastPlayedPackId, _userData.GetLastPlayedLevelId(), UserDataController.MaxPercent);
             }
             LevelComplete();
             _playerController.StopAnimation();

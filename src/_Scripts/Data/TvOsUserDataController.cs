@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Assets._Scripts.Data {
     public class TvOsUserDataController : UserDataController {
         public TvOsUserDataController(GeneralController controllers) : base(controllers) {
-            Coins = 100;
+            Coins = EconomyController.CoinsInitialCount;
         }
 
         public override bool IsTrailerShown { get; set; }

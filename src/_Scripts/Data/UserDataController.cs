@@ -96,10 +96,10 @@ namespace Assets._Scripts.Data
             {
                 if (PlayerPrefs.GetInt(CoinsString, -1) == -1)
                 {
-                    PlayerPrefs.SetInt(CoinsString, MaxPercent);
-                    _controllers.Analytics.TrackVirtualEconomyBalanceForInstall(MaxPercent);
+                    PlayerPrefs.SetInt(CoinsString, EconomyController.CoinsInitialCount);
+                    _controllers.Analytics.TrackVirtualEconomyBalanceForInstall(EconomyController.CoinsInitialCount);
                 }
-                return PlayerPrefs.GetInt(CoinsString, MaxPercent);
+                return PlayerPrefs.GetInt(CoinsString, EconomyController.CoinsInitialCount);
             }
             protected set { PlayerPrefs.SetInt(CoinsString, value); }
         }

@@ -92,7 +92,7 @@ namespace Assets._Scripts.Pack
             }
 
             LevelProgression level = GetLevelProgression(levelId);
-            bool isCompleted = 100.Equals(currentPassedDistancePercent);
+            bool isCompleted = UserDataController.MaxPercent.Equals(currentPassedDistancePercent);
             _controllers.Economy.CompleteLevelReward(isCompleted, IsLevelPassed(level.Id), level.Id);
 
             if (currentPassedDistancePercent <= level.PassedDistancePercent)
@@ -106,7 +106,7 @@ namespace Assets._Scripts.Pack
         {
             LevelProgression level = GetLevelProgression(LastPlayedLevelId);
 
-            if (!100.Equals(level.PassedDistancePercent))
+            if (!UserDataController.MaxPercent.Equals(level.PassedDistancePercent))
                 return;
             _controllers.Achievements.UnlockCompleteLevelAchievement(LastPlayedLevelId);
             _controllers.Leaderboard.SubmitCompleteLevelScore(LastPlayedLevelId, level.AttemptCount);
@@ -179,7 +179,7 @@ namespace Assets._Scripts.Pack
         public bool IsLevelPassed(int levelId)
         {
             LevelProgression level = GetLevelProgression(levelId);
-            return 100.Equals(level.PassedDistancePercent);
+            return UserDataController.MaxPercent.Equals(level.PassedDistancePercent);
         }
 
         public bool IsLevelUnlocked(int levelId)

@@ -87,8 +87,7 @@ namespace Assets._Scripts
             _applicationController = FindObjectOfType<ApplicationController>();
             _popupController = FindObjectOfType<PopupController>();
             _popupController.GameController = this;
-            AnalyticsController controller = FindObjectOfType<AnalyticsController>();
-            controller.GameController = this;
+            _analyticsController.GameController = this;
         }
 
         private IEnumerator Start()
@@ -375,7 +374,7 @@ namespace Assets._Scripts
             _isLeftButtonDisabled = true;
             _isRightButtonDisabled = true;
             _isRightButtonEnabled = isRightButtonEnabled;
-            _tutorialScreen = (GameObject)Instantiate(tutorialScreen);
+            _tutorialScreen = Instantiate(tutorialScreen);
             _tutorialScreen.transform.SetParent(_canvas.transform, false);
             _tutorialScreen.transform.SetSiblingIndex(0);
             Invoke("EnableButtonForTutorial", Time.timeScale*0.7f);

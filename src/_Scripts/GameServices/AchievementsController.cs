@@ -79,7 +79,7 @@ namespace Assets._Scripts.GameServices
             switch (Application.platform)
             {
                 case RuntimePlatform.IPhonePlayer:
-                    float progress = (float)(count * 100 / unlockedCount);
+                    float progress = count * 100 / unlockedCount;
                     GameCenterManager.SubmitAchievement(progress, achievementId, true);
                     break;
                 case RuntimePlatform.Android:

@@ -83,12 +83,10 @@ namespace Assets._Scripts.Pack
             var levelButtonController =
                 _purchaseButton.gameObject.GetComponent<LevelButtonController>();
             levelButtonController.BuyAction -= BuyLevelUnlockKey;
-            var controller = _purchaseButton.gameObject.GetComponent<LevelButtonController>();
-            controller.EnableKey();
+            levelButtonController.EnableKey();
             _purchaseButton.interactable = true;
-            _purchaseButton.gameObject.GetComponent<LevelButtonController>().SetUnlockListener();
-            var levelButtonController1 = _purchaseButton.gameObject.GetComponent<LevelButtonController>();
-            levelButtonController1.BuyAction += BuyLevelUnlockKey;
+            levelButtonController.SetUnlockListener();
+            levelButtonController.BuyAction += BuyLevelUnlockKey;
         }
 
 

@@ -448,10 +448,8 @@ namespace Assets._Scripts.Popup
 
         public bool IsRatePopupCanShown()
         {
-            bool result = false;
             int levelNumber = _userData.GetLastPlayedLevelId() + 1;
-            result = !_userData.IsRatePopupShown && levelNumber % 2 == 0 && 2 < _userData.GetLastPlayedLevelId();
-            return result;
+            return !_userData.IsRatePopupShown && levelNumber % 2 == 0 && 2 < _userData.GetLastPlayedLevelId();
         }
 
         public void ShowPopupRate()

@@ -27,8 +27,6 @@ namespace Assets._Scripts.Util
             // GetComponentsInChildren skips inactive children by default.
             SetCollidersEnabled(false);
 
-            Camera camera = FindObjectOfType<Camera>();
-
             foreach (Transform child in transform)
             {
                 child.gameObject.SetActive(false);

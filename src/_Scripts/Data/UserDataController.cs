@@ -159,8 +159,8 @@ namespace Assets._Scripts.Data
 
         protected List<PackProgression> DeserializePackProgression(string packProgressionString)
         {
-            var base64EncodedBytes = Base64Decode(packProgressionString);
-            var result = JsonConvert.DeserializeObject<List<PackProgression>>(base64EncodedBytes);
+            var packProgressionJson = Base64Decode(packProgressionString);
+            var result = JsonConvert.DeserializeObject<List<PackProgression>>(packProgressionJson);
             return result ?? new List<PackProgression>();
         }
 

@@ -12,7 +12,7 @@ namespace Assets._Scripts.GameServices
             InitAndroid();
 #endif
 
-            InitLevelCompleteAchievementList();
+            InitLevelCompleteLeaderboardList();
         }
 
         public string CompleteLevel1 { get; private set; }
@@ -67,7 +67,7 @@ namespace Assets._Scripts.GameServices
             CompleteLevel14 = "com.miridex.parallyzed.leaderboard.level14";
         }
 
-        private void InitLevelCompleteAchievementList()
+        private void InitLevelCompleteLeaderboardList()
         {
             var list= new []
             {

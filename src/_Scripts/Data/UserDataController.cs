@@ -264,13 +264,8 @@ namespace Assets._Scripts.Data
         protected List<PackProgression> GetSyncProgress(List<PackProgression> serverPackProgressionList)
         {
             var packProgressionList = new List<PackProgression>();
-            for (var packProgressionCounter = 0;; packProgressionCounter++)
+            for (var packProgressionCounter = 0; packProgressionCounter < Math.Max(_packProgressionList.Count, serverPackProgressionList.Count); packProgressionCounter++)
             {
-                if (packProgressionCounter >= Math.Max(_packProgressionList.Count, serverPackProgressionList.Count))
-                {
-                    break;
-                }
-   
                 var resultPackProgression = _packProgressionList.ElementAtOrDefault(packProgressionCounter) == null || serverPackProgressionList.ElementAtOrDefault(packProgressionCounter) == null
                     ? (_packProgressionList.ElementAtOrDefault(packProgressionCounter) != null ? _packProgressionList[packProgressionCounter] : serverPackProgressionList.ElementAtOrDefault(packProgressionCounter))
                     : GetSyncPackProgression(_packProgressionList[packProgressionCounter], serverPackProgressionList[packProgressionCounter]);
